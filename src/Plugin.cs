@@ -29,7 +29,7 @@ public class DeathCommands : BaseUnityPlugin
 
         // Patches every Harmony-attributed class in this assembly, so it runs after settings are
         // loaded.
-        Harmony.CreateAndPatchAll(Assembly.GetExecutingAssembly());
+        new Harmony(PluginInfo.PLUGIN_GUID).PatchAll(Assembly.GetExecutingAssembly());
         Log.LogInfo("Harmony patches applied successfully!");
     }
 
