@@ -1,0 +1,83 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+// The plugin keeps its state in statics, so tests run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>
+/// Loads the plugin once for the run, in a folder of its own, and lays out a fresh lobby for each
+/// test; what a test saved or switched on is cleared after it.
+/// </summary>
+public abstract class PluginTest : IDisposable
+{
+    protected static readonly string InitialConfig;
+    protected readonly GameSession Session;
+
+    static PluginTest()
+    {
+        Directory.SetCurrentDirectory(Directory.CreateTempSubdirectory("admincmds").FullName);
+        GameSession.LoadPlugin();
+        InitialConfig = File.ReadAllText("AdminCMDS.cfg");
+    }
+
+    protected PluginTest(bool client = false, bool solo = false)
+    {
+        Session = new GameSession(client, solo);
+        Session.Frame();
+    }
+
+    protected Player Local => Session.Local;
+    protected static string Config => File.ReadAllText("AdminCMDS.cfg");
+
+    public void Dispose()
+    {
+        AdminMenu.Close();
+        if (AdminCheats.GodMode) AdminCheats.ToggleGodMode();
+        AdminSettings.Reset(null);
+        AdminSettings.SaveBannedPlayersRaw(string.Empty);
+        Session.Leave();
+    }
+
+    /// <summary>Types a line into chat and returns the lines that followed the player's own.</summary>
+    protected List<string> Say(string line)
+    {
+        Session.NewChat();
+        Session.Say(line);
+        return Session.NewChat().Skip(1).ToList();
+    }
+
+    protected string Reply(string line) => string.Join("\n", Say(line));
+
+    protected static Rect Label(string text) => GUI.Labels.First(label => label.Key == text).Value;
+
+    protected static bool Shows(string text) => GUI.Labels.Any(label => label.Key == text);
+
+    protected void Click(string text) => Assert.True(Session.Click(text), "no label " + text);
+
+    protected void OpenTab(string tab)
+    {
+        if (!Shows("ADMIN PANEL")) Say("/menu");
+        Click(tab);
+    }
+
+    /// <summary>Clicks the button drawn on the same row as the row's label.</summary>
+    protected void ClickInRow(string row, string button)
+    {
+        float y = Label(row).y;
+        Rect target = GUI.Labels.First(label => label.Key == button && Math.Abs(label.Value.y - y) < 1f).Value;
+        Session.Click(target.x + target.width / 2f, target.y + target.height / 2f);
+    }
+
+    /// <summary>Clicks the text field that starts 270 units right of a row label, clears it and types.</summary>
+    protected void TypeInRow(string row, string text)
+    {
+        Rect label = Label(row);
+        Session.Click(label.x + 300f, label.y + 14f);
+        Session.Back(9);
+        Session.Type(text);
+    }
+}
