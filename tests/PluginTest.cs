@@ -40,6 +40,7 @@ public abstract class PluginTest : IDisposable
         AdminSettings.Reset(null);
         AdminSettings.SaveBannedPlayersRaw(string.Empty);
         Session.Leave();
+        File.Delete("hostSettings.json");
     }
 
     /// <summary>Types a line into chat and returns the lines that followed the player's own.</summary>
@@ -67,8 +68,9 @@ public abstract class PluginTest : IDisposable
     /// <summary>Clicks the button drawn on the same row as the row's label.</summary>
     protected void ClickInRow(string row, string button)
     {
-        float y = Label(row).y;
-        Rect target = GUI.Labels.First(label => label.Key == button && Math.Abs(label.Value.y - y) < 1f).Value;
+        Rect line = Label(row);
+        Rect target = GUI.Labels.First(label => label.Key == button
+            && label.Value.y + label.Value.height / 2f > line.y && label.Value.y + label.Value.height / 2f < line.yMax).Value;
         Session.Click(target.x + target.width / 2f, target.y + target.height / 2f);
     }
 
