@@ -127,13 +127,7 @@ public class PanelTests : PluginTest
     [Fact]
     public void Banlist_tab_adds_and_removes_bans()
     {
-        OpenTab("BANLIST");
-        Rect title = Label("BANNED PLAYERS");
-        Session.Click(title.x + 100f, title.y + 41f);
-        Session.Type("76561198000000042");
-        Session.Click(title.x + 300f, title.y + 41f);
-        Session.Type("Eve:the;bad");
-        Click("Add Ban");
+        AddBan("76561198000000042", "Eve:the;bad");
         Assert.True(Shows("Banned Eve the bad (76561198000000042)"));
         Assert.True(Shows("1 entry"));
         Assert.True(Shows("Eve the bad"));

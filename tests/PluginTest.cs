@@ -82,4 +82,18 @@ public abstract class PluginTest : IDisposable
         Session.Back(9);
         Session.Type(text);
     }
+
+    /// <summary>Types a SteamID64 and a nickname into the BANLIST tab's fields and adds the ban.</summary>
+    protected void AddBan(string steamId, string nickname)
+    {
+        OpenTab("BANLIST");
+        Rect title = Label("BANNED PLAYERS");
+        Session.Click(title.x + 100f, title.y + 41f);
+        Session.Back(20);
+        Session.Type(steamId);
+        Session.Click(title.x + 300f, title.y + 41f);
+        Session.Back(24);
+        Session.Type(nickname);
+        Click("Add Ban");
+    }
 }
