@@ -19,9 +19,9 @@ public abstract class PluginTest : IDisposable
 
     static PluginTest()
     {
-        Directory.SetCurrentDirectory(Directory.CreateTempSubdirectory("admincmds").FullName);
+        Directory.SetCurrentDirectory(Directory.CreateTempSubdirectory("plugin").FullName);
         GameSession.LoadPlugin();
-        InitialConfig = File.ReadAllText("AdminCMDS.cfg");
+        InitialConfig = File.ReadAllText(PluginInfo.PLUGIN_GUID + ".cfg");
     }
 
     protected PluginTest(bool client = false, bool solo = false)
@@ -31,7 +31,7 @@ public abstract class PluginTest : IDisposable
     }
 
     protected Player Local => Session.Local;
-    protected static string Config => File.ReadAllText("AdminCMDS.cfg");
+    protected static string Config => File.ReadAllText(PluginInfo.PLUGIN_GUID + ".cfg");
 
     public void Dispose()
     {
