@@ -15,6 +15,8 @@ public sealed class GameSession
     private readonly List<GameObject> _objects = new List<GameObject>();
     private readonly List<Player> _players = new List<Player>();
     private int _chatRead;
+    // Where the last mouse event left the pointer; the Repaint of every frame carries it.
+    private Vector2 _mouse;
 
     public Player Local { get; }
 
@@ -34,6 +36,9 @@ public sealed class GameSession
     {
         NetworkServer.active = !client;
         NetworkClient.active = true;
+        // The game is in play: cursor hidden and locked.
+        Cursor.visible = false;
+        Cursor.lockState = CursorLockMode.Locked;
         Manager<AtlyssNetworkManager>("NetworkManager")._soloMode = solo;
         Manager<ProfileDataManager>("ProfileDataManager").Load_HostSettingsData();
         Manager<CameraFunction>("Camera");
@@ -128,7 +133,7 @@ public sealed class GameSession
     {
         DeathCommands plugin = LoadPlugin();
         plugin.SendMessage("Update");
-        foreach (Event e in events.Append(new Event { type = EventType.Repaint }))
+        foreach (Event e in events.Append(new Event { type = EventType.Repaint, mousePosition = _mouse }))
         {
             Event.current = e;
             plugin.SendMessage("OnGUI");
@@ -153,9 +158,25 @@ public sealed class GameSession
 
     public void Click(float x, float y)
     {
-        Vector2 point = new Vector2(x, y);
+        Vector2 point = _mouse = new Vector2(x, y);
         Frame(new Event { type = EventType.MouseDown, mousePosition = point },
             new Event { type = EventType.MouseUp, mousePosition = point });
+    }
+
+    /// <summary>Presses at the first point, drags to the second and releases there.</summary>
+    public void Drag(float x1, float y1, float x2, float y2)
+    {
+        Vector2 end = _mouse = new Vector2(x2, y2);
+        Frame(new Event { type = EventType.MouseDown, mousePosition = new Vector2(x1, y1) },
+            new Event { type = EventType.MouseDrag, mousePosition = end },
+            new Event { type = EventType.MouseUp, mousePosition = end });
+    }
+
+    /// <summary>Turns the mouse wheel at the point; positive lines scroll down.</summary>
+    public void Scroll(float x, float y, float lines)
+    {
+        _mouse = new Vector2(x, y);
+        Frame(new Event { type = EventType.ScrollWheel, mousePosition = _mouse, delta = new Vector2(0f, lines) });
     }
 
     /// <summary>Clicks the middle of the label with that text drawn in the last Repaint.</summary>
@@ -182,7 +203,8 @@ public sealed class GameSession
 
     public string Screen()
     {
-        return string.Join("\n", GUI.Labels.Select(label => label.Key + "  " + label.Value));
+        return string.Join("\n", GUI.Labels.Select(label => label.Key + "  " + label.Value)
+            .Append($"cursor: visible {Cursor.visible}, lock {Cursor.lockState}, camera unlocked {CameraFunction._current._unlockedCamera}, in UI {Player._mainPlayer._inUI}"));
     }
 
     public string Players()

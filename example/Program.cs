@@ -23,15 +23,19 @@ while ((line = Console.ReadLine()) != null && line.Trim() != ":quit")
                 && float.TryParse(words[1], NumberStyles.Float, CultureInfo.InvariantCulture, out float y)) session.Click(x, y);
             else if (!session.Click(rest)) Console.WriteLine("No label \"" + rest + "\" on screen");
             break;
+        case ":drag": session.Drag(Number(words[0]), Number(words[1]), Number(words[2]), Number(words[3])); break;
+        case ":scroll": session.Scroll(Number(words[0]), Number(words[1]), Number(words[2])); break;
         case ":type": session.Type(rest); break;
         case ":back": session.Back(int.Parse(rest)); break;
         case ":screen": Console.WriteLine(session.Screen()); break;
         case ":players": Console.WriteLine(session.Players()); break;
         case ":hit": session.Hit(int.Parse(rest)); break;
         case ":join": session.Join(words[0], words[1]); session.Frame(); break;
-        case ":wait": session.Wait(float.Parse(rest, CultureInfo.InvariantCulture)); break;
+        case ":wait": session.Wait(Number(rest)); break;
         default: Console.WriteLine("Unknown command " + parts[0]); break;
     }
     foreach (string chat in session.NewChat()) Console.WriteLine(chat);
 }
 session.Quit();
+
+static float Number(string text) => float.Parse(text, CultureInfo.InvariantCulture);

@@ -20,6 +20,18 @@ public class PanelTests : PluginTest
     }
 
     [Fact]
+    public void Dragging_the_title_bar_moves_the_panel_and_keeps_it_on_the_screen()
+    {
+        Say("/menu");
+        Rect title = Label("ADMIN PANEL");
+        Session.Drag(title.x + 100f, title.y + 10f, title.x - 300f, title.y - 160f);
+        Assert.Equal((title.x - 400f, title.y - 170f), (Label("ADMIN PANEL").x, Label("ADMIN PANEL").y));
+
+        Session.Drag(title.x - 300f, title.y - 160f, -500f, -500f);
+        Assert.Equal((26f, 7f), (Label("ADMIN PANEL").x, Label("ADMIN PANEL").y));
+    }
+
+    [Fact]
     public void Player_tab_restores_and_kills()
     {
         OpenTab("PLAYER");
@@ -170,5 +182,20 @@ public class PanelTests : PluginTest
         Session.NewChat();
         Click("Send help to chat");
         Assert.Equal(21, Session.NewChat().Count);
+    }
+
+    [Fact]
+    public void Scrolling_the_help_list_brings_its_last_entry_into_view()
+    {
+        OpenTab("HELP");
+        Assert.False(Shows("/help, /commands"));
+        Rect heading = Label("ALL COMMANDS ALSO WORK IN CHAT");
+        Session.Scroll(heading.x + 100f, heading.y + 100f, 40f);
+        Assert.True(Shows("/help, /commands"));
+        Assert.False(Shows("ALL COMMANDS ALSO WORK IN CHAT"));
+
+        // Scrolled back past the top, the list stops at its start.
+        Session.Scroll(heading.x + 100f, heading.y + 100f, -80f);
+        Assert.Equal(heading, Label("ALL COMMANDS ALSO WORK IN CHAT"));
     }
 }

@@ -1,11 +1,12 @@
 // Stand-in for the Unity engine's immediate-mode GUI: it draws nothing, but hit-tests buttons,
-// text fields and controls against the events the host sends, and remembers the labels of the
-// last Repaint with their screen rectangles so a host can read the panel. Not the engine.
+// text fields and controls against the events the host sends, scrolls scroll views with the mouse
+// wheel, and remembers the labels of the last Repaint with their screen rectangles so a host can
+// read the panel. Not the engine.
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum EventType { MouseDown, MouseUp, MouseDrag, KeyDown, Repaint, Layout, Used, Ignore }
+    public enum EventType { MouseDown, MouseUp, MouseDrag, KeyDown, ScrollWheel, Repaint, Layout, Used, Ignore }
 
     public enum KeyCode { None, Backspace }
 
@@ -22,6 +23,8 @@ namespace UnityEngine
         public int button;
         public char character;
         public KeyCode keyCode;
+        /// <summary>For ScrollWheel, in lines; a positive y scrolls down.</summary>
+        public Vector2 delta;
 
         /// <summary>Setting the event starts a new GUI pass.</summary>
         public static Event current
@@ -224,8 +227,15 @@ namespace UnityEngine
             GUIUtility.keyboardControl = 0;
         }
 
+        /// <summary>The mouse wheel scrolls the view under the point, 20 units a line, within the content.</summary>
         public static Vector2 BeginScrollView(Rect position, Vector2 scrollPosition, Rect viewRect, bool alwaysShowHorizontal, bool alwaysShowVertical)
         {
+            Event e = Event.current;
+            if (e.type == EventType.ScrollWheel && Hit(position, e))
+            {
+                scrollPosition.y = Mathf.Clamp(scrollPosition.y + e.delta.y * 20f, 0f, Mathf.Max(0f, viewRect.height - position.height));
+                e.Use();
+            }
             Vector2 offset = Offset;
             ScrollViews.Add(new ScrollView
             {
