@@ -2,6 +2,7 @@ using BepInEx;
 using HarmonyLib;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Reflection;
 using UnityEngine;
 using Mirror;
@@ -532,9 +533,10 @@ public class ChatPatch
 
             float speedMultiplier;
             // An unparsable multiplier is not rejected: "/speed fast" falls back to 1 and resets
-            // to normal speed. float.TryParse uses the current culture, so the machine's locale
-            // decides whether "1.5" or "1,5" is accepted.
-            if (!float.TryParse(parts[1], out speedMultiplier))
+            // to normal speed. The current culture is used, so the machine's locale decides
+            // whether "1.5" or "1,5" is accepted. Group separators are not, so the other form
+            // falls back to 1 rather than reading "1,5" as 15.
+            if (!float.TryParse(parts[1], NumberStyles.Float, CultureInfo.CurrentCulture, out speedMultiplier))
             {
                 speedMultiplier = 1f;
             }
@@ -1122,9 +1124,9 @@ public class ChatPatch
             }
 
             int currentPoints = (int)attributePointsField.GetValue(playerStats);
-            // Adds onto the stored value. C# arithmetic is unchecked by default, so a total past
-            // int.MaxValue wraps to a negative number.
-            attributePointsField.SetValue(playerStats, currentPoints + points);
+            // Adds onto the stored value. A total past int.MaxValue throws instead of wrapping to a
+            // negative number, and the catch below reports the failure with nothing written.
+            attributePointsField.SetValue(playerStats, checked(currentPoints + points));
             DeathCommands.Log.LogInfo($"Updated _currentAttributePoints: {currentPoints} -> {currentPoints + points}");
             // Records the new total, not the amount added. With 5 existing points, "/givepoints 3"
             // records 8.
@@ -1663,11 +1665,12 @@ public class ChatPatch
             return false;
         }
 
-        // Both counts are taken before anything is cleared. For example, 3 entries in the network
-        // list plus 2 command bans give "Cleared 5 ban(s)". The method returns true even when
-        // there was nothing to clear.
+        // Both counts are taken before anything is cleared. Command bans are mirrored into the
+        // network list, so only those missing from it are added: 3 entries in the network list
+        // plus 2 command bans, one of them among the 3, give "Cleared 4 ban(s)". The method
+        // returns true even when there was nothing to clear.
         int cleared = networkManager._bannedClientList.Count;
-        int commandBansCleared = AdminBans.GetEntries().Count;
+        int commandBansCleared = AdminBans.GetEntries().FindAll(ban => !networkManager._bannedClientList.Exists(entry => entry != null && entry._steamID == ban.SteamId)).Count;
         networkManager._bannedClientList.Clear();
         // Stores an empty saved ban string, then saves host settings only if a ProfileDataManager
         // exists. Without one, the in-memory list is still cleared.

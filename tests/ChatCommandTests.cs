@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using UnityEngine;
@@ -35,6 +36,9 @@ public class ChatCommandTests : PluginTest
     {
         Assert.Equal("<color=green>Successfully added 3 attribute points!</color>", Reply("/givepoints 3"));
         Assert.Equal(8, Local._pStats._currentAttributePoints);
+        Reply("/setpoints 2000000000");
+        Assert.Equal("<color=red>Failed to add attribute points!</color>", Reply("/givepoints 2000000000"));
+        Assert.Equal(2000000000, Local._pStats._currentAttributePoints);
     }
 
     [Fact]
@@ -57,6 +61,11 @@ public class ChatCommandTests : PluginTest
         Assert.Equal("<color=green>Speed multiplier set to: 5x</color>", Reply("/speed 7"));
         Assert.Equal(60f, Local._pMove._movSpeed);
         Reply("/speed fast");
+        Assert.Equal(12f, Local._pMove._movSpeed);
+        CultureInfo culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
+        Reply("/speed 1,5");
+        CultureInfo.CurrentCulture = culture;
         Assert.Equal(12f, Local._pMove._movSpeed);
     }
 
@@ -143,7 +152,7 @@ public class ChatCommandTests : PluginTest
     {
         AtlyssNetworkManager._current._bannedClientList.Add(new BannedClientParameter { _steamID = "76561198000000009" });
         Say("/ban Bram");
-        Assert.Equal("<color=green>Cleared 3 ban(s)</color>", Reply("/clearbans"));
+        Assert.Equal("<color=green>Cleared 2 ban(s)</color>", Reply("/clearbans"));
         Assert.Empty(AtlyssNetworkManager._current._bannedClientList);
         Assert.Contains("BannedPlayers = \n", Config);
         Assert.Equal("<color=green>Ban list is already empty</color>", Reply("/clearbans"));

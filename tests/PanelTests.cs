@@ -167,7 +167,7 @@ public class PanelTests : PluginTest
         Assert.Equal(PlayerCondition.ACTIVE, Local._currentPlayerCondition);
         Say("/ban Bram");
         Click("Clear Ban List");
-        Assert.True(Shows("Cleared 2 ban(s)"));
+        Assert.True(Shows("Cleared 1 ban(s)"));
 
         Click("God Mode (host only, temporary damage immunity)");
         Assert.True(AdminCheats.GodMode);
