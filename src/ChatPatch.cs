@@ -1670,7 +1670,8 @@ public class ChatPatch
         // plus 2 command bans, one of them among the 3, give "Cleared 4 ban(s)". The method
         // returns true even when there was nothing to clear.
         int cleared = networkManager._bannedClientList.Count;
-        int commandBansCleared = AdminBans.GetEntries().FindAll(ban => !networkManager._bannedClientList.Exists(entry => entry != null && entry._steamID == ban.SteamId)).Count;
+        int commandBansCleared = AdminBans.GetEntries().FindAll(ban =>
+            !networkManager._bannedClientList.Exists(entry => entry != null && entry._steamID == ban.SteamId)).Count;
         networkManager._bannedClientList.Clear();
         // Stores an empty saved ban string, then saves host settings only if a ProfileDataManager
         // exists. Without one, the in-memory list is still cleared.
