@@ -412,7 +412,7 @@ internal static class AdminMenu
 
         GUI.Label(new Rect(footer.x + 12f, footer.y, footer.width - 120f, footer.height), message, style);
         GUI.Label(new Rect(footer.x + footer.width - 100f, footer.y, 88f, footer.height),
-            "v2.0.0", _mutedCenterStyle);
+            "v" + PluginInfo.PLUGIN_VERSION, _mutedCenterStyle);
     }
 
     private static void DrawTooltip()
@@ -825,8 +825,8 @@ internal static class AdminMenu
             string map = string.IsNullOrEmpty(target._mapName) ? "Unknown" : Shorten(target._mapName, 18);
             // connectionToClient is only set on the server side. The list shows -1 when a player
             // has no connection object.
-            int connectionId = (target as NetworkBehaviour).connectionToClient != null
-                ? (target as NetworkBehaviour).connectionToClient.connectionId : -1;
+            int connectionId = target.connectionToClient != null
+                ? target.connectionToClient.connectionId : -1;
 
             GUI.Label(new Rect(row.x + 10f, row.y, 200f, row.height), nameText, _labelStyle);
             GUI.Label(new Rect(row.x + 215f, row.y, 225f, row.height),
@@ -1179,7 +1179,7 @@ internal static class AdminMenu
             }
 
             // Fallback if the host console UI is unavailable. Uses the player's connection.
-            Mirror.NetworkConnectionToClient conn = (target as NetworkBehaviour).connectionToClient;
+            Mirror.NetworkConnectionToClient conn = target.connectionToClient;
             // With no host console entry and no connection there is nothing to disconnect, so the
             // kick reports failure.
             if (conn == null) { message = "Connection not found"; return false; }
@@ -1206,7 +1206,6 @@ internal static class AdminMenu
             return false;
         }
 
-        // Persist through the local store first.
         string storeMessage;
         // The ban is written to the local store first. If that fails, the method returns before
         // touching the host console, the native list or the connection, so a player is never
@@ -1231,7 +1230,7 @@ internal static class AdminMenu
             AtlyssNetworkManager manager = AtlyssNetworkManager._current;
             if (manager == null) { message = "Network manager not found"; return false; }
 
-            Mirror.NetworkConnectionToClient conn = (target as NetworkBehaviour).connectionToClient;
+            Mirror.NetworkConnectionToClient conn = target.connectionToClient;
             BannedClientParameter record = new BannedClientParameter();
             record._characterNickname = target._nickname;
             record._steamID = target._steamID;
@@ -1879,7 +1878,7 @@ internal static class AdminMenu
             Type assetType = Type.GetType("TMPro.TMP_FontAsset, Unity.TextMeshPro");
             if (assetType != null)
             {
-                PropertyInfo psourceFontFileProperty = assetType.GetProperty("sourceFontFile",
+                PropertyInfo sourceFontFileProperty = assetType.GetProperty("sourceFontFile",
                     BindingFlags.Public | BindingFlags.Instance | BindingFlags.NonPublic);
                 FieldInfo sourceFontFileField = assetType.GetField("m_SourceFontFile",
                     BindingFlags.Public | BindingFlags.Instance | BindingFlags.NonPublic);
@@ -1892,7 +1891,7 @@ internal static class AdminMenu
                     object sourceFont = null;
                     // The source font is read from the property first and from the serialized
                     // field when the property is absent or null.
-                    if (psourceFontFileProperty != null) sourceFont = psourceFontFileProperty.GetValue(assets[i], null);
+                    if (sourceFontFileProperty != null) sourceFont = sourceFontFileProperty.GetValue(assets[i], null);
                     if (sourceFont == null && sourceFontFileField != null)
                         sourceFont = sourceFontFileField.GetValue(assets[i]);
                     if (HasCyrillic(sourceFont)) return sourceFont;
